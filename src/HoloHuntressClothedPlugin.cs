@@ -47,6 +47,12 @@ namespace HoloHuntressClothed
 				prefab = assetBundle.LoadAsset<GameObject>(prefabpath);
 				if (prefab == null) UnityEngine.Debug.LogWarning("Asset at " + PrefabPath + " was not loaded");
 			}
+			// Each model gets its own copy, so the instances and bone slice it records belong to
+			// that model alone.
+			public Modification Copy()
+			{
+				return (Modification)MemberwiseClone();
+			}
 		}
 		private class AppliedModifications
 		{
@@ -157,7 +163,7 @@ namespace HoloHuntressClothed
 				bool has_skindef = SkinDefs.TryGetValue(self.nameToken, out SkinDef _);
 				if (!has_skindef)
 				{
-					if (modifications != null) ClearSkinModifications(LastModelObject, modifications);
+					if (modifications != null) ClearSkinModifications(modelObject, modifications);
 					return;
 				}
 
@@ -216,15 +222,14 @@ namespace HoloHuntressClothed
 		private static void ApplySkinModifications(SkinDef skindef, GameObject modelObject, AppliedModifications modifications)
 		{
 			var characterModel = modelObject.GetComponent<CharacterModel>();
-			// Records the model so that the next switch to a non-custom skin knows which object to
-			// clear.
+			// Records the last model that a custom skin was applied to.
 			LastModelObject = modelObject;
 
 			var localmodificationlist = ModificationList;
 			foreach (var mod in localmodificationlist)
             {
 				if (mod.parentSkinToken == skindef.nameToken)
-					ApplyModification(modelObject, characterModel, mod, modifications);
+					ApplyModification(modelObject, characterModel, mod.Copy(), modifications);
 			}
 		}
 		/// <summary>

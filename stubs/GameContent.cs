@@ -26,7 +26,7 @@ namespace RoR2
 			BodyCatalog.SetBodyPrefabs(new[] { huntressBody });
 		}
 
-		private static GameObject CreateHuntressBody(Shader shader)
+		public static GameObject CreateHuntressBody(Shader shader)
 		{
 			var body = new GameObject("HuntressBody");
 			var model = new GameObject("mdlHuntress");

@@ -168,6 +168,34 @@ namespace HoloHuntressClothed.Tests
 			world.skinController.ApplySkin(2);
 			Assert.Equal(6, world.model.GetComponentsInChildren<DynamicBone>(true).Length);
 			world.skinController.ApplySkin(0);
+
+			// With a second Huntress model in the custom skin, switching the first one back takes
+			// off the first one's pieces alone.
+			var shader = Addressables.LoadAssetAsync<Shader>("RoR2/Base/Shaders/HGStandard.shader").WaitForCompletion();
+			var other = GameContent.CreateHuntressBody(shader).GetComponent<ModelLocator>().modelTransform.gameObject;
+			var otherRenderer = (SkinnedMeshRenderer)other.GetComponentsInChildren<Renderer>(true)[0];
+			try
+			{
+				world.skinController.ApplySkin(1);
+				world.skinController.skins[1].Apply(other);
+				var otherBones = otherRenderer.bones;
+				world.skinController.ApplySkin(0);
+
+				Assert.Equal(original, world.Bones(0));
+				Assert.Empty(world.model.GetComponentsInChildren<DynamicBone>(true));
+				Assert.Empty(world.model.GetComponentsInChildren<DynamicBoneCollider>(true));
+				Assert.Equal(otherBones, otherRenderer.bones);
+				Assert.Equal(6, other.GetComponentsInChildren<DynamicBone>(true).Length);
+				Assert.Equal(5, other.GetComponentsInChildren<DynamicBoneCollider>(true).Length);
+
+				other.GetComponent<ModelSkinController>().ApplySkin(0);
+				Assert.Empty(other.GetComponentsInChildren<DynamicBone>(true));
+				Assert.Empty(other.GetComponentsInChildren<DynamicBoneCollider>(true));
+			}
+			finally
+			{
+				world.skinController.ApplySkin(0);
+			}
 		}
 
 		[Fact]
