@@ -225,8 +225,7 @@ namespace HoloHuntressClothed
 			// Records the last model that a custom skin was applied to.
 			LastModelObject = modelObject;
 
-			var localmodificationlist = ModificationList;
-			foreach (var mod in localmodificationlist)
+			foreach (var mod in ModificationList)
             {
 				if (mod.parentSkinToken == skindef.nameToken)
 					ApplyModification(modelObject, characterModel, mod.Copy(), modifications);
@@ -239,9 +238,7 @@ namespace HoloHuntressClothed
 		/// </summary>
 		private static void ApplyModification(GameObject modelObject, CharacterModel characterModel, Modification modification, AppliedModifications modifications)
 		{
-			var bodyname = modification.bodyname;
-			var parentname = modification.parentname;
-			var parentTransform = Utils.FindChildInTree(modelObject.transform, parentname);
+			var parentTransform = Utils.FindChildInTree(modelObject.transform, modification.parentname);
 
 			GameObject prefabInstance;
 
