@@ -141,7 +141,7 @@ namespace HoloHuntressClothed
 		private static GameObject LastModelObject;
 		private static AssetBundle assetBundle;
 		internal static HoloHuntressClothedPlugin Instance { get; private set; }
-		internal static new BepInEx.Logging.ManualLogSource InstanceLogger => Instance?.Logger;
+		internal static BepInEx.Logging.ManualLogSource InstanceLogger => Instance?.Logger;
 
 
 		/// <summary>
@@ -436,7 +436,7 @@ namespace HoloHuntressClothed
 				assetBundle = AssetBundle.LoadFromStream(assetStream);
 			}
 			// Defers skin creation until body prefabs can be looked up by name.
-			BodyCatalog.availability.CallWhenAvailable(new System.Action(BodyCatalogInit));
+			BodyCatalog.availability.CallWhenAvailable(BodyCatalogInit);
 
 			// Names are added after the game loads its strings, so they are present for every
 			// language that is loaded.
